@@ -1,0 +1,46 @@
+using Obedar.Membership;
+using System;
+
+namespace Obedar
+{
+    public partial class Default : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+        }
+
+        protected override void OnInit(EventArgs e)
+        {
+            if (IsLoggedUserLoggedIn())
+            {
+                NotLoggedInPlaceHolder.Visible = false;
+
+                Boolean administratorLogIn = IsAdministratorLoggedIn();
+
+                AdministratorPlaceHolder.Visible = administratorLogIn;
+                UserPlaceHolder.Visible = !administratorLogIn;
+            }
+
+            base.OnInit(e);
+        }
+
+        private Boolean IsLoggedUserLoggedIn()
+        {
+            return (MembershipManager.GetLoggedUserName(Page) != null);
+        }
+
+        private Boolean IsAdministratorLoggedIn()
+        {
+            String user = MembershipManager.GetLoggedUserName(Page);
+
+            if (user != null)
+            {
+                ObedarRoleProvider provider = new ObedarRoleProvider();
+
+                return provider.IsUserInRole(user, UserRoles.Administrator.ToString());
+            }
+
+            return false;
+        }
+    }
+}
