@@ -66,7 +66,7 @@ namespace Obedar
                 newMeal = new Soup();
             }
             // Set before model binding so a new meal starts active.
-            newMeal.State = MealState.Active;
+            newMeal.State = (int)MealState.Active;
             this.TryUpdateModel<Meal>(newMeal);
             
             

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Obedar.Managers.Interfaces;
 using Obedar.Model;
 
 namespace Obedar.Managers

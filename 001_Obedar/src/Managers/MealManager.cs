@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
-using Obedar.DAL.Controllers.Core;
+using Obedar.Managers.Interfaces;
 using Obedar.Model;
 
 namespace Obedar.Managers

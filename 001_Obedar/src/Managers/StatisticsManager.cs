@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Obedar.Managers.Interfaces;
 using Obedar.Model;
 
 namespace Obedar.Managers

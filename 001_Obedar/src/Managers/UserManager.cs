@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Web;
+using Obedar.Managers.Interfaces;
 using Obedar.Model;
 
 namespace Obedar.Managers

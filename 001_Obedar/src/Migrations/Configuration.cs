@@ -9,7 +9,7 @@ namespace Obedar.Migrations
     using Obedar.Security;
     using Obedar.Managers;
 
-    internal sealed class Configuration : DbMigrationsConfiguration<Obedar.Model.ObedarContext>
+    internal sealed class Configuration : DbMigrationsConfiguration<ObedarContext>
 	{
 		public Configuration()
 		{
@@ -20,7 +20,7 @@ namespace Obedar.Migrations
 		/// Seeding order matters: users must exist before orders, and meals before menu items,
 		/// since each later step reads rows saved by the earlier ones.
 		/// </summary>
-		protected override void Seed(Obedar.Model.ObedarContext context)
+		protected override void Seed(ObedarContext context)
 		{
 			SeedUsers(context);
 			var mealIds = SeedMeals(context);

@@ -22,6 +22,17 @@ namespace Obedar.Model
         [Required]
         public virtual MenuItem MenuItem { get; set; }
 
+        /// <summary>
+        /// Canceled names the same state as Deleted: an order is cancelled with the "Delete" command.
+        /// </summary>
+        public enum OrderState
+        {
+            Active = 0,
+            Processed = 1,
+            Deleted = 2,
+            Canceled = 2
+        }
+
 
 
         /// <summary>

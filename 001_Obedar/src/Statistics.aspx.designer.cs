@@ -1,0 +1,7 @@
+namespace Obedar
+{
+    public partial class Statistics
+    {
+        protected global::Obedar.Controls.StatisticsControl StatisticsControl;
+    }
+}
