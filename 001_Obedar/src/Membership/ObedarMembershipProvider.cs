@@ -235,7 +235,7 @@ namespace Obedar.Membership
             {
                 using (var uMan = new UserManager())
                 {
-                    uMan.Delete(user);
+                    uMan.Delete(uMan.Get(username));
                     uMan.Save();
 
                     return true;
@@ -260,7 +260,11 @@ namespace Obedar.Membership
                 if (!ValidatePassword(newPassword))
                     throw new ArgumentException("Password doesn't meet password strength requirements!");
 
-                user.PasswordHash = TransformPassword(newPassword);
+                using (var uMan = new UserManager())
+                {
+                    uMan.Get(username).PasswordHash = TransformPassword(newPassword);
+                    uMan.Save();
+                }
                 return true;
             }
 
