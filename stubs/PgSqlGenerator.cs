@@ -425,7 +425,7 @@ namespace Obedar.Stubs
         {
             if (!literals)
             {
-                string name = "p" + Parameters.Count;
+                string name = "constant" + Parameters.Count;
                 Parameters[name] = constant;
                 return "@" + name;
             }

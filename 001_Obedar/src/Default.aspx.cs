@@ -1,5 +1,6 @@
 using Obedar.Membership;
 using System;
+using System.Web.UI.WebControls;
 
 namespace Obedar
 {
@@ -22,6 +23,13 @@ namespace Obedar
             }
 
             base.OnInit(e);
+        }
+
+        protected void Login1_Authenticate(object sender, AuthenticateEventArgs e)
+        {
+            Login login = sender as Login;
+
+            e.Authenticated = MembershipManager.Login(login.UserName, login.Password, login.RememberMeSet);
         }
 
         private Boolean IsLoggedUserLoggedIn()

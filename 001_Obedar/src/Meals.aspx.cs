@@ -81,7 +81,7 @@ namespace Obedar
                     {
                         d.SaveChanges();
                         ResultDialog.Title = "Deaktivácia";
-                        ResultDialog.Message = "Obed " + m + " bol úspešne deaktivovaný.";
+                        ResultDialog.Message = "Obed " + m.Name + " bol úspešne deaktivovaný.";
                         ResultDialog.Message2 =
                             "Obed nebude možné pridávať do nových jedálnych lístkov.Nebude možné vytvárať objednávky na tento obed.";
 

@@ -77,7 +77,7 @@ namespace Obedar.Controls
                         obedar.SaveChanges();
 
                         ResultDialog.Title = "Obnova";
-                        ResultDialog.Message = "Objednávka na jedlo: " + order.MenuItem.Meal.Name + "bola úspešne obnovená.";
+                        ResultDialog.Message = "Objednávka na jedlo: " + order.MenuItem.Meal.Name + " bola úspešne obnovená.";
                         ResultDialog.Message2 = String.Empty;
                     }
                     else
