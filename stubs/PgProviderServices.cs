@@ -107,8 +107,10 @@ namespace Obedar.Stubs
             }
             try
             {
-                connection.Open();
-                connection.Close();
+                using (var probe = new NpgsqlConnection(connection.ConnectionString))
+                {
+                    probe.Open();
+                }
                 return true;
             }
             catch (PostgresException e) when (e.SqlState == "3D000")
