@@ -106,6 +106,44 @@ namespace Obedar.Tests
         }
 
         [Fact]
+        public void CreateOrdersRefusesAnInactiveMealARepeatedOrderAndAMealOffTheMenu()
+        {
+            DateTime day = DateTime.Today.AddDays(103);
+            var ids = AddMealsToMenu(day, new MainMeal { Name = "Vyradené", Price = 3 }, new MainMeal { Name = "Dvakrát", Price = 3 });
+            using (var obedar = new Managers.Obedar())
+            {
+                obedar.MealManager.Delete(obedar.MealManager.Get(ids[0]));
+                obedar.SaveChanges();
+                Assert.Equal(new[] { "Obed Vyradené nie je možné objednať. Nie je aktívny." }, obedar.OrderManager.CreateOrders(ids, day, "zamestnanec3"));
+                Assert.Equal(new[] { "Obed Dvakrát nebolo možné objednať." }, obedar.OrderManager.CreateOrders(ids, day, "zamestnanec3").Skip(1));
+                Assert.Equal(new[] { "Obed Dvakrát nebolo možné objednať." }, obedar.OrderManager.CreateOrders(ids.Skip(1).ToList(), day.AddDays(10), "zamestnanec3"));
+            }
+        }
+
+        [Fact]
+        public void OrdersAreCancelledAndRestoredOnlyBeforeTheirDayAndProcessedOnce()
+        {
+            DateTime day = DateTime.Today.AddDays(104);
+            var today = AddMealsToMenu(DateTime.Today, new MainMeal { Name = "Dnešné", Price = 3 });
+            var later = AddMealsToMenu(day, new MainMeal { Name = "Neskoršie", Price = 3 });
+            using (var manager = new OrderManager())
+            {
+                manager.CreateOrders(today, DateTime.Today, "zamestnanec6");
+                manager.CreateOrders(later, day, "zamestnanec6");
+                Order todays = manager.GetOrders(DateTime.Today, "zamestnanec6").Single(o => o.MenuItem.Meal.MealId == today[0]);
+                Order laters = manager.GetOrders(day, "zamestnanec6").Single();
+                Assert.False(manager.Delete(todays));
+                Assert.True(manager.Delete(laters));
+                Assert.False(manager.Delete(laters));
+                Assert.True(manager.Restore(laters));
+                Assert.False(manager.Restore(laters));
+                Assert.True(manager.ProcessOrder(todays.OrderId));
+                Assert.False(manager.ProcessOrder(todays.OrderId));
+                Assert.Equal("Spracovaná", Order.GetStateDescription(todays.State));
+            }
+        }
+
+        [Fact]
         public void MealsSortByTypeAndSearchCaseInsensitivelyForUsers()
         {
             using (var obedar = new Managers.Obedar())

@@ -94,8 +94,8 @@ namespace Obedar.Managers
 
                 //Find MenuItem for the meal.
                 MenuItem menuItem = DatabaseContext.MenuItems.FirstOrDefault(i => (i.Meal.MealId == id && i.DailyMenu.Date == dateTime.Date));
-                //Check if the user has not ordered this MenuItem yet.
-                if (CanCreateOrder(menuItem, username))
+                //Check if the meal is on that day's menu and the user has not ordered this MenuItem yet.
+                if (menuItem != null && CanCreateOrder(menuItem, username))
                 {
                     //Create new order.
                     Order order = new Order
