@@ -63,10 +63,9 @@ namespace Obedar.Stubs
             {
                 TypeUsage store = manifest.GetStoreType(column.TypeUsage);
                 type = store.EdmType.Name;
-                Facet facet;
-                if (type == "varchar" && store.Facets.TryGetValue("MaxLength", false, out facet))
+                if (type == "varchar")
                 {
-                    type += "(" + facet.Value + ")";
+                    type += "(" + PgProviderManifest.MaxLength(store) + ")";
                 }
                 if (type == "numeric")
                 {

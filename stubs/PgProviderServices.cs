@@ -200,17 +200,30 @@ namespace Obedar.Stubs
             return true;
         }
 
+        internal static int? MaxLength(TypeUsage type)
+        {
+            Facet facet;
+            return type.Facets.TryGetValue("MaxLength", false, out facet) && !facet.IsUnbounded && facet.Value != null
+                ? (int?)facet.Value : null;
+        }
+
+        private static byte Facet(TypeUsage type, string name, byte defaultValue)
+        {
+            Facet facet;
+            return type.Facets.TryGetValue(name, false, out facet) && facet.Value != null ? (byte)facet.Value : defaultValue;
+        }
+
         public override TypeUsage GetEdmType(TypeUsage storeType)
         {
             string name = storeType.EdmType.Name;
             PrimitiveType edmType = StoreTypeNameToEdmPrimitiveType[name];
-            Facet facet;
+            int? maxLength = MaxLength(storeType);
             switch (name)
             {
                 case "varchar":
-                    if (storeType.Facets.TryGetValue("MaxLength", false, out facet) && !facet.IsUnbounded && facet.Value != null)
+                    if (maxLength != null)
                     {
-                        return TypeUsage.CreateStringTypeUsage(edmType, true, false, (int)facet.Value);
+                        return TypeUsage.CreateStringTypeUsage(edmType, true, false, maxLength.Value);
                     }
                     return TypeUsage.CreateStringTypeUsage(edmType, true, false);
                 case "text":
@@ -218,9 +231,7 @@ namespace Obedar.Stubs
                 case "bytea":
                     return TypeUsage.CreateBinaryTypeUsage(edmType, false);
                 case "numeric":
-                    byte precision = storeType.Facets.TryGetValue("Precision", false, out facet) && facet.Value != null ? (byte)facet.Value : (byte)18;
-                    byte scale = storeType.Facets.TryGetValue("Scale", false, out facet) && facet.Value != null ? (byte)facet.Value : (byte)2;
-                    return TypeUsage.CreateDecimalTypeUsage(edmType, precision, scale);
+                    return TypeUsage.CreateDecimalTypeUsage(edmType, Facet(storeType, "Precision", 18), Facet(storeType, "Scale", 2));
                 default:
                     return TypeUsage.CreateDefaultTypeUsage(edmType);
             }
@@ -229,19 +240,17 @@ namespace Obedar.Stubs
         public override TypeUsage GetStoreType(TypeUsage edmType)
         {
             var store = StoreTypeNameToStorePrimitiveType;
-            Facet facet;
+            int? maxLength = MaxLength(edmType);
             switch (((PrimitiveType)edmType.EdmType).PrimitiveTypeKind)
             {
                 case PrimitiveTypeKind.String:
-                    if (edmType.Facets.TryGetValue("MaxLength", false, out facet) && !facet.IsUnbounded && facet.Value != null)
+                    if (maxLength != null)
                     {
-                        return TypeUsage.CreateStringTypeUsage(store["varchar"], true, false, (int)facet.Value);
+                        return TypeUsage.CreateStringTypeUsage(store["varchar"], true, false, maxLength.Value);
                     }
                     return TypeUsage.CreateStringTypeUsage(store["text"], true, false);
                 case PrimitiveTypeKind.Decimal:
-                    byte precision = edmType.Facets.TryGetValue("Precision", false, out facet) && facet.Value != null ? (byte)facet.Value : (byte)18;
-                    byte scale = edmType.Facets.TryGetValue("Scale", false, out facet) && facet.Value != null ? (byte)facet.Value : (byte)2;
-                    return TypeUsage.CreateDecimalTypeUsage(store["numeric"], precision, scale);
+                    return TypeUsage.CreateDecimalTypeUsage(store["numeric"], Facet(edmType, "Precision", 18), Facet(edmType, "Scale", 2));
                 case PrimitiveTypeKind.Binary:
                     return TypeUsage.CreateBinaryTypeUsage(store["bytea"], false);
                 default:

@@ -96,12 +96,10 @@ namespace Obedar.Stubs
                 return Relation(query.Query).ToString();
             }
             var modification = (DbModificationCommandTree)tree;
-            var target = modification.Target;
-            scope[target.VariableName] = target.VariableType.EdmType is RowType || target.VariableType.EdmType is EntityType
-                ? ((StructuralType)target.VariableType.EdmType).Members.OfType<EdmProperty>()
-                    .Select(p => new KeyValuePair<string, string>(p.Name, Quote(p.Name))).ToList()
-                : new List<KeyValuePair<string, string>>();
-            string table = Table(((DbScanExpression)target.Expression).Target);
+            var target = ((DbScanExpression)modification.Target.Expression).Target;
+            scope[modification.Target.VariableName] = target.ElementType.Members.OfType<EdmProperty>()
+                .Select(p => new KeyValuePair<string, string>(p.Name, Quote(p.Name))).ToList();
+            string table = Table(target);
 
             var insert = tree as DbInsertCommandTree;
             if (insert != null)
@@ -137,11 +135,19 @@ namespace Obedar.Stubs
         /// </summary>
         private Select Wrap(Select inner)
         {
+            return Subquery(inner.ToString(), inner.Output);
+        }
+
+        /// <summary>
+        /// A select from the query, whose columns c1, c2 ... carry the paths of the query's output.
+        /// </summary>
+        private Select Subquery(string query, List<KeyValuePair<string, string>> output)
+        {
             string alias = NewAlias();
             return new Select
             {
-                From = "(" + inner + ") AS " + alias,
-                Columns = inner.Output.Select((c, i) => new KeyValuePair<string, string>(c.Key, alias + ".c" + (i + 1))).ToList()
+                From = "(" + query + ") AS " + alias,
+                Columns = output.Select((c, i) => new KeyValuePair<string, string>(c.Key, alias + ".c" + (i + 1))).ToList()
             };
         }
 
@@ -277,12 +283,7 @@ namespace Obedar.Stubs
                 case DbExpressionKind.UnionAll:
                     var union = (DbUnionAllExpression)e;
                     Select first = Relation(union.Left);
-                    string unionAlias = NewAlias();
-                    return new Select
-                    {
-                        From = "(" + first + " UNION ALL " + Relation(union.Right) + ") AS " + unionAlias,
-                        Columns = first.Output.Select((c, i) => new KeyValuePair<string, string>(c.Key, unionAlias + ".c" + (i + 1))).ToList()
-                    };
+                    return Subquery(first + " UNION ALL " + Relation(union.Right), first.Output);
                 case DbExpressionKind.NewInstance:
                     // A collection of rows written out, such as EF's single-row table.
                     var rows = ((DbNewInstanceExpression)e).Arguments.Select(a => new Select { Columns = Flatten(a, "") }).ToList();
@@ -290,12 +291,7 @@ namespace Obedar.Stubs
                     {
                         return rows[0];
                     }
-                    string rowsAlias = NewAlias();
-                    return new Select
-                    {
-                        From = "(" + string.Join(" UNION ALL ", rows) + ") AS " + rowsAlias,
-                        Columns = rows[0].Columns.Select((c, i) => new KeyValuePair<string, string>(c.Key, rowsAlias + ".c" + (i + 1))).ToList()
-                    };
+                    return Subquery(string.Join(" UNION ALL ", rows), rows[0].Columns);
                 default:
                     throw new NotSupportedException("The PostgreSQL stand-in does not translate " + e.ExpressionKind + ".");
             }

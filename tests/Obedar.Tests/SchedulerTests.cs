@@ -96,12 +96,14 @@ namespace Obedar.Tests
             listener.Start();
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             var config = XDocument.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
-            config.Root.Element("appSettings").ReplaceNodes(new[] {
-                    "SupplierCompanyEmail", "dodavatel@example.sk", "SendingEmailAddress", "obedar@example.sk",
-                    "SMTPServerAddress", "127.0.0.1", "SMTPServerPort", ((IPEndPoint)listener.LocalEndpoint).Port.ToString(),
-                    "SMTPLogin", "obedar", "SMTPPassword", "obedar" }
-                .Select((v, i) => new { v, i }).GroupBy(x => x.i / 2)
-                .Select(g => new XElement("add", new XAttribute("key", g.First().v), new XAttribute("value", g.Last().v))));
+            var settings = new System.Collections.Generic.Dictionary<string, string>
+            {
+                { "SupplierCompanyEmail", "dodavatel@example.sk" }, { "SendingEmailAddress", "obedar@example.sk" },
+                { "SMTPServerAddress", "127.0.0.1" }, { "SMTPServerPort", ((IPEndPoint)listener.LocalEndpoint).Port.ToString() },
+                { "SMTPLogin", "obedar" }, { "SMTPPassword", "obedar" }
+            };
+            config.Root.Element("appSettings").ReplaceNodes(settings.Select(
+                setting => new XElement("add", new XAttribute("key", setting.Key), new XAttribute("value", setting.Value))));
             config.Save(Path.Combine(folder, "ObedarScheduler.exe.config"));
 
             Task<string[]> mail = Task.Run(() => ReceiveMail(listener));
