@@ -120,8 +120,8 @@ namespace Obedar.Stubs
         }
 
         /// <summary>
-        /// Creates the database through the server's maintenance database; the tables come from
-        /// migrations.
+        /// Creates the database through the server's maintenance database, sorting text by the
+        /// Slovak alphabet as the code's SQL Server collation did; the tables come from migrations.
         /// </summary>
         protected override void DbCreateDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
         {
@@ -129,7 +129,8 @@ namespace Obedar.Stubs
             string database = builder.Database;
             builder.Database = "postgres";
             using (var maintenance = new NpgsqlConnection(builder.ConnectionString))
-            using (var command = new NpgsqlCommand("CREATE DATABASE " + PgSqlGenerator.Quote(database), maintenance))
+            using (var command = new NpgsqlCommand("CREATE DATABASE " + PgSqlGenerator.Quote(database) +
+                " LOCALE_PROVIDER icu ICU_LOCALE 'sk' TEMPLATE template0", maintenance))
             {
                 maintenance.Open();
                 command.ExecuteNonQuery();

@@ -391,7 +391,7 @@ namespace Obedar.Stubs
                     return "CAST(" + Scalar(((DbCastExpression)e).Argument) + " AS " + TypeName(e.ResultType) + ")";
                 case DbExpressionKind.Like:
                     var like = (DbLikeExpression)e;
-                    return "(" + Scalar(like.Argument) + " LIKE " + Scalar(like.Pattern) +
+                    return "(" + Text(like.Argument) + " LIKE " + Text(like.Pattern) +
                         (like.Escape.ExpressionKind == DbExpressionKind.Null ? "" : " ESCAPE " + Scalar(like.Escape)) + ")";
                 case DbExpressionKind.Case:
                     var @case = (DbCaseExpression)e;
@@ -414,7 +414,22 @@ namespace Obedar.Stubs
         private string Binary(DbExpression e, string op)
         {
             var binary = (DbBinaryExpression)e;
-            return "(" + Scalar(binary.Left) + op + Scalar(binary.Right) + ")";
+            return "(" + Text(binary.Left) + op + Text(binary.Right) + ")";
+        }
+
+        /// <summary>
+        /// A string lower-cased, so that comparisons ignore case as under SQL Server's default
+        /// collation, which the project's code was written for; any other value as it is.
+        /// </summary>
+        private string Text(DbExpression e)
+        {
+            return Lower(e.ResultType, Scalar(e));
+        }
+
+        private static string Lower(TypeUsage type, string sql)
+        {
+            var primitive = type.EdmType as PrimitiveType;
+            return primitive != null && primitive.PrimitiveTypeKind == PrimitiveTypeKind.String ? "LOWER(" + sql + ")" : sql;
         }
 
         private string Constant(DbConstantExpression constant)
@@ -436,6 +451,7 @@ namespace Obedar.Stubs
         private string Function(DbFunctionExpression e)
         {
             var args = e.Arguments.Select(Scalar).ToList();
+            var text = args.Select((sql, i) => Lower(e.Arguments[i].ResultType, sql)).ToList();
             if (e.Function.NamespaceName != "Edm")
             {
                 return e.Function.Name + "(" + string.Join(", ", args) + ")";
@@ -447,9 +463,9 @@ namespace Obedar.Stubs
                 case "Trim": return "TRIM(" + args[0] + ")";
                 case "Length": return "CHAR_LENGTH(" + args[0] + ")";
                 case "Concat": return "(" + args[0] + " || " + args[1] + ")";
-                case "Contains": return "(STRPOS(" + args[0] + ", " + args[1] + ") > 0)";
-                case "StartsWith": return "(LEFT(" + args[0] + ", CHAR_LENGTH(" + args[1] + ")) = " + args[1] + ")";
-                case "EndsWith": return "(RIGHT(" + args[0] + ", CHAR_LENGTH(" + args[1] + ")) = " + args[1] + ")";
+                case "Contains": return "(STRPOS(" + text[0] + ", " + text[1] + ") > 0)";
+                case "StartsWith": return "(LEFT(" + text[0] + ", CHAR_LENGTH(" + text[1] + ")) = " + text[1] + ")";
+                case "EndsWith": return "(RIGHT(" + text[0] + ", CHAR_LENGTH(" + text[1] + ")) = " + text[1] + ")";
                 case "TruncateTime": return "DATE_TRUNC('day', " + args[0] + ")";
                 case "CurrentDateTime": return "LOCALTIMESTAMP";
                 case "Abs": return "ABS(" + args[0] + ")";

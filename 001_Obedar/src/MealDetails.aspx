@@ -2,7 +2,7 @@
 <asp:Content ContentPlaceHolderID="MainContent" runat="server">
     <h2>Jedlo</h2>
     <asp:ValidationSummary ID="ValidationSummary1" runat="server" ShowModelStateErrors="true" />
-    <asp:FormView ID="fvDataBinding" runat="server" DataKeyNames="MealId" ItemType="Obedar.Model.Meal" DefaultMode="Edit"
+    <asp:FormView ID="fvDataBinding" runat="server" RenderOuterTable="false" DataKeyNames="MealId" ItemType="Obedar.Model.Meal" DefaultMode="Edit"
         SelectMethod="SelectMeal" InsertMethod="SaveMeal" UpdateMethod="UpdateMeal" OnItemCreated="fvDataBinding_ItemCreated">
         <EditItemTemplate>
             <p>Názov: <asp:TextBox ID="NameTextBox" runat="server" Text='<%# Bind("Name") %>' /></p>

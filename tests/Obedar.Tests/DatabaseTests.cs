@@ -54,6 +54,18 @@ namespace Obedar.Tests
         }
 
         [Fact]
+        public void SeedRunAgainLeavesMenuItemsAndOrdersAsTheyAre()
+        {
+            using (var context = new ObedarContext())
+            {
+                int menuItems = context.MenuItems.Count(), orders = context.Orders.Count();
+                context.Database.Initialize(true);
+                Assert.Equal(menuItems, context.MenuItems.Count());
+                Assert.Equal(orders, context.Orders.Count());
+            }
+        }
+
+        [Fact]
         public void GetStatisticsSumsPricesAndCountsOrdersPerUser()
         {
             DateTime day = DateTime.Today.AddDays(100);
@@ -144,13 +156,19 @@ namespace Obedar.Tests
         }
 
         [Fact]
-        public void MealsSortByTypeAndSearchCaseInsensitivelyForUsers()
+        public void MealsSortByTypeAndSlovakAlphabetAndNamesCompareIgnoringCase()
         {
             using (var obedar = new Managers.Obedar())
             {
                 var byType = obedar.MealManager.GetMeals(MealManager.MealSort.TypeAsc).ToList();
                 Assert.True(byType.TakeWhile(m => m is Soup).Count() == byType.Count(m => m is Soup));
+                var seeded = new[] { "Cesnaková", "Hovädzí tokáň", "Hŕstková polievka", "SETA DE POLLO", "Špenátová", "Údený syr", "Zemiaková" };
+                Assert.Equal(seeded, obedar.MealManager.GetMeals(MealManager.MealSort.NameAsc).Select(m => m.Name).Where(seeded.Contains).Distinct());
                 Assert.Equal("zamestnanec2", new UserManager().Get("ZAMESTNANEC2").UserName);
+            }
+            using (var manager = new MealManager())
+            {
+                Assert.Equal(new[] { "Zemiaková", "Zemiaková" }, manager.GetMeals("", "zemiak", DateTime.Today.AddDays(200)).Select(m => m.Name));
             }
         }
     }

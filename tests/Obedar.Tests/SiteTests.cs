@@ -71,7 +71,7 @@ namespace Obedar.Tests
         public void Job2_HomeShowsTheLinksOfTheRole()
         {
             Assert.Contains("Prihlásenie", new Browser().Get("Default.aspx").Text);
-            string admin = SignIn("administrator").Text, employee = SignIn("zamestnanec0").Text;
+            string admin = SignIn("Administrator").Text, employee = SignIn("zamestnanec0").Text;
             Assert.Contains("Jedlá Jedálne lístky Štatistiky", admin);
             Assert.DoesNotContain("História objednávok", admin);
             Assert.Contains("Objednávky História objednávok", employee);
@@ -127,6 +127,9 @@ namespace Obedar.Tests
             string id = Regex.Match(page.Row(name), @"MealDetails\.aspx\?id=(\d+)").Groups[1].Value;
             page.Get("MealDetails.aspx?id=" + id).Set("PriceTextBox", "4,20").Press("Uložiť");
             Assert.Contains(name + " Hlavné jedlo na úpravu 4,20 Aktívny", Browser.Flatten(page.Get("Meals.aspx").Row(name)));
+            // A browser drops only the line break that follows <textarea>.
+            Assert.Equal("na úpravu", System.Net.WebUtility.HtmlDecode(Regex.Match(page.Get("MealDetails.aspx?id=" + id).Html,
+                @"<textarea[^>]*>\r?\n?(.*?)</textarea>", RegexOptions.Singleline).Groups[1].Value));
         }
 
         [Fact]

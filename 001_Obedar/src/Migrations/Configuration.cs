@@ -79,7 +79,7 @@ namespace Obedar.Migrations
 		}
         /// <summary>
         /// Creates menus for today and the next 29 days (30 in total) and adds one menu item per
-        /// meal to each.
+        /// meal to each that has none yet.
         /// </summary>
         private void SeedDailyMenusAndMenuItems(ObedarContext context)
 		{
@@ -90,8 +90,10 @@ namespace Obedar.Migrations
 				for (int i = 0; i < 30; i++)
 				{
 					var dailyMenu = manager.GetOrCreateDailyMenu(DateTime.Now.Date.AddDays(i));
-					// Menu items are added every time this runs, even if the menu already existed,
-					// so rerunning the seed repeats items on overlapping days.
+					// Menu items are added only to a menu that has none yet, so rerunning the seed
+					// leaves the menus of overlapping days as they are.
+					if (dailyMenu.MenuItems.Any())
+						continue;
 					foreach (var meal in context.Meals.ToList())
 					{
 						var menuItem = new MenuItem
