@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.Data.Entity.Validation;
 using System.Linq;
 using System.Web.Security;
 using Obedar.Managers;
@@ -96,7 +97,12 @@ namespace Obedar.Tests
             int total;
             var found = provider.FindUsersByName("zamestnanec", 1, 2, out total).Cast<MembershipUser>().Select(u => u.UserName);
             Assert.Equal(new[] { "zamestnanec2", "zamestnanec3" }, found);
+            Assert.Equal(7, total);
             Assert.Equal("administrator", provider.GetAllUsers(0, 1, out total).Cast<MembershipUser>().Single().UserName);
+            using (var manager = new UserManager())
+            {
+                Assert.Equal(manager.GetUsers().Count(), total);
+            }
             Assert.Equal("zamestnanec1@mail.sk", provider.GetUser("zamestnanec1", false).Email);
             Assert.Null(provider.GetUser("neexistuje", false));
         }
@@ -126,6 +132,7 @@ namespace Obedar.Tests
             Assert.Equal(new[] { "Administrator" }, roles.GetRolesForUser("administrator"));
             Assert.True(roles.IsUserInRole("administrator", "Administrator"));
             Assert.False(roles.IsUserInRole("zamestnanec0", "Administrator"));
+            Assert.False(roles.IsUserInRole("neexistuje", "Administrator"));
             Assert.True(roles.RoleExists("employee"));
             Assert.False(roles.RoleExists("Kuchar"));
             Assert.Equal(new[] { "Administrator", "Employee", "Customer" }, roles.GetAllRoles());
@@ -147,6 +154,25 @@ namespace Obedar.Tests
                 Assert.Equal("novak1", manager.GenerateEmployeeUserName("Novak"));
                 Assert.Throws<InvalidOperationException>(() => manager.Create(new User { UserName = "novak" }));
                 Assert.Equal("Ján Novák", manager.GetNames(manager.Get("administrator").UserId).Trim());
+            }
+        }
+
+        [Fact]
+        public void UserManagerCreateRefusesFieldsOfWrongLengthWithTheirMessages()
+        {
+            var user = new User { UserName = new string('a', 41), PasswordHash = "x", Name = "M", Surname = "Pr",
+                Title = new string('t', 21), Mobile = "123", RFIDTag = new string('1', 21) };
+            using (var manager = new UserManager())
+            {
+                manager.Create(user);
+                var errors = Assert.Throws<DbEntityValidationException>(() => manager.Save()).EntityValidationErrors
+                    .SelectMany(e => e.ValidationErrors).Select(e => e.ErrorMessage).ToList();
+                Assert.Contains("Login môže obsahovať maximálne 40 znakov", errors);
+                Assert.Contains("Meno musí obsahovať aspoň 2 znaky", errors);
+                Assert.Contains("Priezvisko musí obsahovať aspoň 3 znaky", errors);
+                Assert.Contains("Titul môže obsahovať maximálne 20 znakov", errors);
+                Assert.Contains("Mobil musí obsahovať aspoň 4 znaky", errors);
+                Assert.Contains("RFIDTag môže obsahovať maximálne 20 znakov", errors);
             }
         }
 

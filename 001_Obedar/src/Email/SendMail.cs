@@ -18,13 +18,13 @@ namespace Obedar.Email
                 return;
             }
 
-            MailMessage mail = new MailMessage(ConfigurationManager.AppSettings["SendingEmailAddress"], to, subject, body);
+            using (MailMessage mail = new MailMessage(ConfigurationManager.AppSettings["SendingEmailAddress"], to, subject, body))
+            using (SmtpClient client = new SmtpClient(ConfigurationManager.AppSettings["SMTPServerAddress"], Int32.Parse(ConfigurationManager.AppSettings["SMTPServerPort"])))
+            {
+                client.Credentials = new NetworkCredential(ConfigurationManager.AppSettings["SMTPLogin"], ConfigurationManager.AppSettings["SMTPPassword"]);
 
-            SmtpClient client = new SmtpClient(ConfigurationManager.AppSettings["SMTPServerAddress"], Int32.Parse(ConfigurationManager.AppSettings["SMTPServerPort"]));
-
-            client.Credentials = new NetworkCredential(ConfigurationManager.AppSettings["SMTPLogin"], ConfigurationManager.AppSettings["SMTPPassword"]);
-
-            client.Send(mail);
+                client.Send(mail);
+            }
         }
 
         private static void SendEmailToFile(String to, String subject, String body)

@@ -79,7 +79,7 @@ namespace Obedar.Managers
             bool success = false;
 
             //Iterate through all ordered meal IDs
-            foreach (var id in selectedMealsIds)
+            foreach (var id in selectedMealsIds.Distinct())
             {
                 //Validate if the meal is selectable.
                 MealManager mealManager = new MealManager(DatabaseContext);
@@ -105,7 +105,7 @@ namespace Obedar.Managers
                         User = user
                     };
                     // Orders added in this loop are not yet in the database, so the duplicate
-                    // check does not see them; the same id listed twice is added twice.
+                    // check does not see them; the loop takes each id once.
                     DatabaseContext.Orders.Add(order);
                     //At least one order is created.
                     success = true;

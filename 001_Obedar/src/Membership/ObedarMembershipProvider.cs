@@ -192,10 +192,11 @@ namespace Obedar.Membership
             }
 
             // Validate the password that was passed in by using the Validating Password event
-            OnValidatingPassword(new ValidatePasswordEventArgs(username, password, true));
+            var args = new ValidatePasswordEventArgs(username, password, true);
+            OnValidatingPassword(args);
 
             // If the password is not valid set the status to invalid password and return null
-            if (!ValidatePassword(password))
+            if (args.Cancel || !ValidatePassword(password))
             {
                 status = MembershipCreateStatus.InvalidPassword;
                 return null;
@@ -255,9 +256,10 @@ namespace Obedar.Membership
 
             if(ValidateUserInternal(user, oldPassword))
             {
-                OnValidatingPassword(new ValidatePasswordEventArgs(username, newPassword, false));
+                var args = new ValidatePasswordEventArgs(username, newPassword, false);
+                OnValidatingPassword(args);
 
-                if (!ValidatePassword(newPassword))
+                if (args.Cancel || !ValidatePassword(newPassword))
                     throw new ArgumentException("Password doesn't meet password strength requirements!");
 
                 using (var uMan = new UserManager())
@@ -283,10 +285,10 @@ namespace Obedar.Membership
                 using (var dbContext = new ObedarContext())
                 {
                     users = dbContext.Users.Where(u => u.UserName.Contains(usernameToMatch)).OrderBy(u => u.UserId).Skip(pageSize * pageIndex).Take(pageSize).ToList();
+                    totalRecords = dbContext.Users.Count(u => u.UserName.Contains(usernameToMatch));
                 }
 
                 var memberColl = CreateMembershipCollectionFromInternalList(users);
-                totalRecords = memberColl.Count;
 
                 return memberColl;
             }
@@ -297,10 +299,10 @@ namespace Obedar.Membership
                 using(var dbContext = new ObedarContext())
                 {
                     users = dbContext.Users.OrderBy(u => u.UserId).Skip(pageSize * pageIndex).Take(pageSize).ToList();
+                    totalRecords = dbContext.Users.Count();
                 }
 
                 var memberColl = CreateMembershipCollectionFromInternalList(users);
-                totalRecords = memberColl.Count;
 
                 return memberColl;
             }
@@ -328,7 +330,10 @@ namespace Obedar.Membership
                     if (iUser != null)
                     {
                         if (userIsOnline)
+                        {
                             iUser.LastActivityDate = DateTime.Now;
+                            uMan.Save();
+                        }
                     }
 
                     return this.GetMembershipUserFromInternalUser(iUser);
@@ -496,7 +501,7 @@ namespace Obedar.Membership
             if (user == null)
                 return false;
 
-            string passwordHash = SecurityMethods.CreateHash(password, SecurityMethods.HashAlgorithmType.SHA256);
+            string passwordHash = TransformPassword(password);
             bool isValid = ValidateStaticPassword(user, passwordHash) && ValidateDeactivatedUser(user);
             return isValid;
         }

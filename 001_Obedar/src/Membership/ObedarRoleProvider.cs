@@ -108,7 +108,7 @@ namespace Obedar.Membership
             {
                 var user = context.Users.FirstOrDefault(u => u.UserName == username);
 
-                string role = user.Role.HasValue ? Enum.Parse(typeof(UserRoles), user.Role.Value.ToString()).ToString() : string.Empty;
+                string role = user != null && user.Role.HasValue ? Enum.Parse(typeof(UserRoles), user.Role.Value.ToString()).ToString() : string.Empty;
                 return new string[] { role };
             }
         }
@@ -126,8 +126,8 @@ namespace Obedar.Membership
             {
                 var user = context.Users.FirstOrDefault(u => u.UserName == username);
 
-                UserRoles ur = (UserRoles)Enum.Parse(typeof(UserRoles), roleName);
-                UserRoles usr = (UserRoles)user.Role.Value;
+                UserRoles ur = (UserRoles)Enum.Parse(typeof(UserRoles), roleName, true);
+                UserRoles? usr = user != null ? (UserRoles?)user.Role : null;
 
                 isInRole = (usr == ur);
             }

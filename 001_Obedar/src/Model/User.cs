@@ -22,7 +22,7 @@ namespace Obedar.Model
 		/// </summary>
 		[Required(ErrorMessage = "Vyplňte {0}, prosím")]
 		[Display(Name = "Login")]
-		[MaxLength(40, ErrorMessage = "{0} môže obsahovať maximálne {2} znakov")]
+		[MaxLength(40, ErrorMessage = "{0} môže obsahovať maximálne {1} znakov")]
 		public string UserName { get; set; }
 
 		[Required(ErrorMessage = "Vyplňte {0}, prosím")]
@@ -30,19 +30,19 @@ namespace Obedar.Model
 		public string PasswordHash { get; set; }
 
 		[Display(Name = "Meno")]
-		[MaxLength(20, ErrorMessage = "{0} môže obsahovať maximálne {2} znakov")]
+		[MaxLength(20, ErrorMessage = "{0} môže obsahovať maximálne {1} znakov")]
 		[Required(ErrorMessage = "Vyplňte {0}, prosím")]
-        [MinLength(2 , ErrorMessage = "{0} musí obsahovať aspoň {2} znaky")]
+        [MinLength(2 , ErrorMessage = "{0} musí obsahovať aspoň {1} znaky")]
 		public string Name { get; set; }
 
-        [MinLength(3, ErrorMessage = "{0} musí obsahovať aspoň {2} znaky")]
-        [MaxLength(20, ErrorMessage = "{0} môže obsahovať maximálne {2} znakov")]
+        [MinLength(3, ErrorMessage = "{0} musí obsahovať aspoň {1} znaky")]
+        [MaxLength(20, ErrorMessage = "{0} môže obsahovať maximálne {1} znakov")]
 		[Required(ErrorMessage = "Vyplňte {0}, prosím")]
 		[Display(Name = "Priezvisko")]
 		public string Surname { get; set; }
 
 		[Display(Name = "Titul")]
-		[MaxLength(20, ErrorMessage = "{0} môže obsahovať maximálne {2} znakov")]
+		[MaxLength(20, ErrorMessage = "{0} môže obsahovať maximálne {1} znakov")]
 		public string Title { get; set; }
 
 		/// <summary>
@@ -74,10 +74,10 @@ namespace Obedar.Model
         /// Accepts an optional +421 or 0 prefix, then nine digits in three groups of three with
         /// optional single spaces, e.g. "+421 900 000 000".
         /// </summary>
-        [MinLength(4, ErrorMessage = "{0} musí obsahovať aspoň {2} znaky")]
+        [MinLength(4, ErrorMessage = "{0} musí obsahovať aspoň {1} znaky")]
         [RegularExpression(@"^(\+421|0)? ?[0-9]{3} ?[0-9]{3} ?[0-9]{3}$", ErrorMessage = "Zadajte číslo v tvare: +4219YZXXXXXX alebo 09YZXXXXXX")]
         [Display(Name = "Mobil")]
-        [MaxLength(15, ErrorMessage = "{0} môže obsahovať maximálne {2} znakov")]
+        [MaxLength(15, ErrorMessage = "{0} môže obsahovať maximálne {1} znakov")]
 		public string Mobile { get; set; }
 
 		/// <summary>
@@ -88,7 +88,7 @@ namespace Obedar.Model
 
 		public bool IsApproved { get; set; }
 
-		[MaxLength(20, ErrorMessage = "{0} môže obsahovať maximálne {2} znakov")]
+		[MaxLength(20, ErrorMessage = "{0} môže obsahovať maximálne {1} znakov")]
 		public string RFIDTag { get; set; }
 
         /// <summary>
