@@ -36,10 +36,10 @@
                         <td><%# ((Obedar.Model.Meal)Container.DataItem).GetMealTypeString() %></td>
                         <td><%# Eval("Description") %></td>
                         <td><%# Eval("Price", "{0:0.00}") %></td>
-                        <td><%# (int)Eval("State") == 0 ? "Aktívny" : "Deaktivovaný" %></td>
+                        <td><%# (int)Eval("State") == (int)Obedar.Model.MealState.Active ? "Aktívny" : "Deaktivovaný" %></td>
                         <td>
-                            <asp:LinkButton runat="server" Text="Deaktivovať" CommandName="Delete" CommandArgument='<%# Eval("MealId") %>' OnCommand="ManageMealButton_Command" Visible='<%# (int)Eval("State") == 0 %>' />
-                            <asp:LinkButton runat="server" Text="Aktivovať" CommandName="Restore" CommandArgument='<%# Eval("MealId") %>' OnCommand="ManageMealButton_Command" Visible='<%# (int)Eval("State") != 0 %>' />
+                            <asp:LinkButton runat="server" Text="Deaktivovať" CommandName="Delete" CommandArgument='<%# Eval("MealId") %>' OnCommand="ManageMealButton_Command" Visible='<%# (int)Eval("State") == (int)Obedar.Model.MealState.Active %>' />
+                            <asp:LinkButton runat="server" Text="Aktivovať" CommandName="Restore" CommandArgument='<%# Eval("MealId") %>' OnCommand="ManageMealButton_Command" Visible='<%# (int)Eval("State") != (int)Obedar.Model.MealState.Active %>' />
                         </td>
                     </tr>
                 </ItemTemplate>

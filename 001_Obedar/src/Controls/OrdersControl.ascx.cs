@@ -197,17 +197,17 @@ namespace Obedar.Controls
 
         protected bool DeleteOrderButton_Binding(Int32 state)
         {
-            return ((Page is Orders || Page is LocalOrders) && (state == 0));
+            return ((Page is Orders || Page is LocalOrders) && (state == (int)Order.OrderState.Active));
         }
 
         protected bool RestoreOrderButton_Binding(Int32 state)
         {
-            return ((Page is Orders || Page is LocalOrders) && (state == 2));
+            return ((Page is Orders || Page is LocalOrders) && (state == (int)Order.OrderState.Deleted));
         }
 
         protected bool ProcessOrderButton_Binding(Int32 state)
         {
-            return (Page is Chef && (state == 0));
+            return (Page is Chef && (state == (int)Order.OrderState.Active));
         }
 
         private String GetTableCssClass()

@@ -76,11 +76,11 @@ namespace Obedar.Managers
 				throw new ArgumentNullException("meal");
 			}
 
-			// Deletion is a soft delete: state 0 becomes 1, and false means the meal was not in
-			// state 0.
-			if (meal.State == 0)
+			// Deletion is a soft delete: Active becomes Deleted, and false means the meal was not
+			// active.
+			if (meal.State == (int)MealState.Active)
 			{
-				meal.State = 1;
+				meal.State = (int)MealState.Deleted;
 				return true;
 			}
 
@@ -94,10 +94,10 @@ namespace Obedar.Managers
 				throw new ArgumentNullException("meal");
 			}
 
-			// Reverses Delete: state 1 becomes 0.
-			if (meal.State == 1)
+			// Reverses Delete: Deleted becomes Active.
+			if (meal.State == (int)MealState.Deleted)
 			{
-				meal.State = 0;
+				meal.State = (int)MealState.Active;
 				return true;
 			}
 
@@ -147,8 +147,8 @@ namespace Obedar.Managers
 				nameSearchString = string.Empty;
 			}
 
-			// Only meals in state 0 are offered.
-			IQueryable<Meal> meals = DatabaseContext.Meals.Where(m => m.State == 0 && m.Name.Contains(nameSearchString));
+			// Only active meals are offered.
+			IQueryable<Meal> meals = DatabaseContext.Meals.Where(m => m.State == (int)MealState.Active && m.Name.Contains(nameSearchString));
 			if (allMeals)
 			{
 				// allMeals skips the filter that leaves out meals already on that day's menu.
@@ -193,8 +193,8 @@ namespace Obedar.Managers
 		public Boolean ValidateMeal(Int32 id)
 		{
 			Meal meal = GetMeals().FirstOrDefault(m => m.MealId == id);
-			// A meal is valid only when it exists and has state 0.
-			if (meal != null && meal.State == 0)
+			// A meal is valid only when it exists and is active.
+			if (meal != null && meal.State == (int)MealState.Active)
 			{
 				return true;
 			}

@@ -143,7 +143,7 @@ namespace Obedar.Migrations
                     Name = item.Item1,
                     Description = item.Item2,
                     Price = 1,
-                    State = 0
+                    State = (int)MealState.Active
                 });
             }
             foreach (var item in soups)
@@ -156,7 +156,7 @@ namespace Obedar.Migrations
                     Name = item.Item1,
                     Description = item.Item2,
                     Price = 1,
-                    State = 0
+                    State = (int)MealState.Active
                 });
             }
 
