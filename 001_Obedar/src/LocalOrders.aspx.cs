@@ -92,7 +92,7 @@ namespace Obedar
 					User userTest = manager.GetUserByRFIDTag(InputReader.Text);
 					// A swipe of an unknown card or of the logged-in user's own card logs that
 					// user out.
-					if (userTest == null || (userTest != null && string.Compare(userTest.UserName, userName) == 0))
+					if (userTest == null || (string.Compare(userTest.UserName, userName) == 0))
 					{
 						LogoutUser_Click(sender, e);
 					}

@@ -14,15 +14,12 @@ namespace Obedar.Scheduler
             using (Obedar.Managers.Obedar model =new Obedar.Managers.Obedar())
             {
                 DateTime now = DateTime.Today;
-                now = now.Date;
                 var entities = model.StatisticsManager.GetSchedulerStatistics(now);
                 var stb = new StringBuilder();
                 stb.Append("Zoznam objednaných jedál ku dňu: " +now.ToString("d.M.yyyy"));
                 stb.AppendLine();
                 stb.AppendLine("Dátum | Názov | Popis | Typ | POČET");
-                // ToList fetches every row before the loop, so the whole list is read before any
-                // line is appended.
-                foreach (var item in entities.ToList())
+                foreach (var item in entities)
                 {
                     stb.AppendLine(item.Date.ToString("d.M.yyyy") + " | " + item.Meal.Name +" | "+item.Meal.Description +" | "+ item.Meal.GetMealTypeString()  + " | POČET: " + item.Count);
                 }

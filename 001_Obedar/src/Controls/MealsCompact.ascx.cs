@@ -34,7 +34,6 @@ namespace Obedar.Controls
 
             using (Managers.Obedar obedar = new Managers.Obedar())
             {
-                obedar.DailyMenuManager.GetOrCreateDailyMenu(Date);
                 DailyMenu dailyMenu = obedar.DailyMenuManager.GetOrCreateDailyMenu(Date);
                 Model.MenuItem menuItem = null;
 

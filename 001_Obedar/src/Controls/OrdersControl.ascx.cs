@@ -104,8 +104,6 @@ namespace Obedar.Controls
 
         protected void ProcessOrderButton_Command(object sender, CommandEventArgs e)
         {
-            var context = new ObedarContext(true, false);
-
             Int32 orderId = Convert.ToInt32(e.CommandArgument);
 
             if (!ProcessOrder(orderId))

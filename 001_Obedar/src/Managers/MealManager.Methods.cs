@@ -19,8 +19,6 @@ namespace Obedar.Managers
 			switch (sort)
 			{
 				case MealSort.IdAsc:
-					// Sorting by type orders on whether a meal is a MainMeal, so false comes
-					// before true.
 					return GetMeals().OrderBy(a => a.MealId);
 				case MealSort.IdDesc:
 					return GetMeals().OrderByDescending(a => a.MealId);
@@ -29,6 +27,8 @@ namespace Obedar.Managers
 				case MealSort.NameDesc:
 					return GetMeals().OrderByDescending(a => a.Name);
 				case MealSort.TypeAsc:
+					// Sorting by type orders on whether a meal is a MainMeal, so false comes
+					// before true.
 					return GetMeals().OrderBy(a => a is MainMeal);
 				case MealSort.TypeDesc:
 					return GetMeals().OrderByDescending(a => a is MainMeal);

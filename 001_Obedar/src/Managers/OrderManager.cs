@@ -152,7 +152,7 @@ namespace Obedar.Managers
                 throw new ArgumentNullException("order");
 
             //if the order is for today or an earlier date.
-			if (order.MenuItem.DailyMenu.Date <= DateTime.Today.Date)
+			if (order.MenuItem.DailyMenu.Date <= DateTime.Today)
             {
                 return false;
             }
@@ -178,7 +178,7 @@ namespace Obedar.Managers
                 throw new ArgumentNullException("order");
 
             //if the order is for today or an earlier date.
-            if (order.MenuItem.DailyMenu.Date <= DateTime.Today.Date)
+            if (order.MenuItem.DailyMenu.Date <= DateTime.Today)
             {
                 return false;
             }
@@ -260,13 +260,11 @@ namespace Obedar.Managers
             {
                 //retrieve the user.
                 var user = DatabaseContext.Users.First(u => u.UserName == username);
-                //retrieve the related meals and return the orders.
-                var orders = DatabaseContext.Orders.Include(s => s.MenuItem.Meal).
+                //retrieve the related meals and return the orders. The list is materialized before
+                // it is returned, so it does not depend on later changes to the context.
+                return DatabaseContext.Orders.Include(s => s.MenuItem.Meal).
                     Where(o => o.MenuItem.DailyMenu.DailyMenuId == dailyMenu.DailyMenuId &&
                            o.User.UserId == user.UserId && (allOrders || o.State != (int) Order.OrderState.Deleted)).ToList();
-                // The list is materialized before it is returned, so it does not depend on later
-                // changes to the context.
-                return orders;
             }
             else
             {
@@ -312,7 +310,7 @@ namespace Obedar.Managers
             // The active filter is added to the query returned by the overload that takes a user;
             // that overload already excludes deleted orders.
             if (onlyActive)
-                return GetOrders(dateFrom, dateTo, null).Where(o => o.State == (int) (Order.OrderState.Active));
+                return GetOrders(dateFrom, dateTo, null).Where(o => o.State == (int)Order.OrderState.Active);
             
             return GetOrders(dateFrom, dateTo, null);
         }
@@ -326,10 +324,9 @@ namespace Obedar.Managers
             if (user != null)
             {
                 // User is loaded only in this branch.
-                var orders = DatabaseContext.Orders.Include(s => s.User).Include(s => s.MenuItem.Meal).Where(
+                return DatabaseContext.Orders.Include(s => s.User).Include(s => s.MenuItem.Meal).Where(
                         o => o.MenuItem.DailyMenu.Date >= dateFrom.Date && o.MenuItem.DailyMenu.Date <= dateTo.Date &&
                             o.User.UserId == user.UserId && o.State != (int)Order.OrderState.Deleted);
-                return orders;
             }
             else
             {

@@ -26,10 +26,11 @@ namespace Obedar.Managers
         /// </summary>
         public List<StatisticsModel> GetStatistics(DateTime fromD, DateTime toD, bool onlyActive)
         {
-            IQueryable<StatisticsModel> Query;
             using (var orderMngr = new OrderManager(this.DatabaseContext))
             {
-                Query = orderMngr.GetOrders(fromD, toD, onlyActive).GroupBy(n => n.User.UserId).Select(
+                // Materialised inside the using block, because the query reads through the order
+                // manager and runs only on enumeration.
+                return orderMngr.GetOrders(fromD, toD, onlyActive).GroupBy(n => n.User.UserId).Select(
                     g =>
                     new StatisticsModel
                     {
@@ -37,10 +38,7 @@ namespace Obedar.Managers
                         FinalPrice = g.Sum(o => o.MenuItem.Meal.Price),
                         NumberOfOrders = g.Count(),
                     }
-                    );
-                // Materialised inside the using block, because the query reads through the order
-                // manager and runs only on enumeration.
-                return Query.ToList();
+                    ).ToList();
             }
 
 

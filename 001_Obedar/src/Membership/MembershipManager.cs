@@ -63,10 +63,7 @@ namespace Obedar.Membership
 
         public User GetUserByRFIDTag(string tag)
         {
-            User user;
-
-            user = DatabaseContext.Users.FirstOrDefault(u => u.RFIDTag == tag);
-            return user;
+            return DatabaseContext.Users.FirstOrDefault(u => u.RFIDTag == tag);
         }
 
         /// <summary>

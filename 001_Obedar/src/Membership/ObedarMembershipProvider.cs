@@ -288,9 +288,7 @@ namespace Obedar.Membership
                     totalRecords = dbContext.Users.Count(u => u.UserName.Contains(usernameToMatch));
                 }
 
-                var memberColl = CreateMembershipCollectionFromInternalList(users);
-
-                return memberColl;
+                return CreateMembershipCollectionFromInternalList(users);
             }
 
             public override MembershipUserCollection GetAllUsers(int pageIndex, int pageSize, out int totalRecords)
@@ -302,9 +300,7 @@ namespace Obedar.Membership
                     totalRecords = dbContext.Users.Count();
                 }
 
-                var memberColl = CreateMembershipCollectionFromInternalList(users);
-
-                return memberColl;
+                return CreateMembershipCollectionFromInternalList(users);
             }
 
             public override string GetUserNameByEmail(string email)
@@ -442,13 +438,11 @@ namespace Obedar.Membership
         {
             if (user == null) return null;
 
-            MembershipUser u = new MembershipUser(this.Name, user.UserName, user.UserId,
+            return new MembershipUser(this.Name, user.UserName, user.UserId,
                           user.Email, string.Empty, string.Empty, user.IsApproved,
                           false, user.CreationDate, user.LastLoginDate,
                           user.LastActivityDate, user.LastPasswordChangeDate,
                           DateTime.MinValue);
-
-            return u;
         }
 
         private MembershipUserCollection CreateMembershipCollectionFromInternalList(List<User> users)
@@ -502,8 +496,7 @@ namespace Obedar.Membership
                 return false;
 
             string passwordHash = TransformPassword(password);
-            bool isValid = ValidateStaticPassword(user, passwordHash) && ValidateDeactivatedUser(user);
-            return isValid;
+            return ValidateStaticPassword(user, passwordHash) && ValidateDeactivatedUser(user);
         }
 
         public static bool ValidateByRFID(User user, string tag)
