@@ -89,10 +89,10 @@ namespace Obedar
 			{
 				if (userName != null)
 				{
-					User userTest = manager.GetUserByRFIDTag(InputReader.Text);
+					User cardUser = manager.GetUserByRFIDTag(InputReader.Text);
 					// A swipe of an unknown card or of the logged-in user's own card logs that
 					// user out.
-					if (userTest == null || (string.Compare(userTest.UserName, userName) == 0))
+					if (cardUser == null || (string.Compare(cardUser.UserName, userName) == 0))
 					{
 						LogoutUser_Click(sender, e);
 					}
@@ -113,7 +113,7 @@ namespace Obedar
 		}
 		protected void LogoutUser_Click(object sender, EventArgs e)
 		{
-			Loggout();
+			Logout();
 
 
 			// Redirect ends the request, so nothing placed after it runs.
@@ -123,7 +123,7 @@ namespace Obedar
 		{
 			Calendar1.SelectedDate = Date;
 		}
-		private void Loggout()
+		private void Logout()
 		{
 			MembershipManager.Logout();
 		}

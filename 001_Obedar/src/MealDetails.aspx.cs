@@ -13,24 +13,24 @@ namespace Obedar
     public partial class MealDetails : System.Web.UI.Page
     {
 
-        public DropDownList Ddl1 { get; set; }
+        public DropDownList TypeDropDownList { get; set; }
         /// <summary>
         /// Loads the meal with a short-lived context; the returned entity is detached from it.
         /// </summary>
         public Meal SelectMeal([QueryString]int id)
         {
             Meal result;
-            using (var d = new ObedarContext())
+            using (var context = new ObedarContext())
             {
-                result = d.Meals.Find(id);
+                result = context.Meals.Find(id);
             }
             return result;
         }
         public void UpdateMeal(int MealId)
         {
-            using (var d = new ObedarContext())
+            using (var context = new ObedarContext())
             {
-                var item = d.Meals.Find(MealId);
+                var item = context.Meals.Find(MealId);
 
                 if (item == null)
                 {
@@ -46,7 +46,7 @@ namespace Obedar
                 if (ModelState.IsValid)
                 {
                     // Save changes
-                    d.SaveChanges();
+                    context.SaveChanges();
                 }
             }
         }
@@ -57,11 +57,11 @@ namespace Obedar
         public void SaveMeal()
         {
             Meal newMeal = null;
-            if (Ddl1.SelectedValue == "Hlavné jedlo")
+            if (TypeDropDownList.SelectedValue == "Hlavné jedlo")
             {
                 newMeal = new MainMeal();
             }
-            if (Ddl1.SelectedValue == "Polievka")
+            if (TypeDropDownList.SelectedValue == "Polievka")
             {
                 newMeal = new Soup();
             }
@@ -126,9 +126,9 @@ namespace Obedar
         /// </summary>
         protected void TypeDropDownList_Init(object sender, EventArgs e)
         {
-            Ddl1 = sender as DropDownList;
-            Ddl1.Items.Add("Hlavné jedlo");
-            Ddl1.Items.Add("Polievka");
+            TypeDropDownList = sender as DropDownList;
+            TypeDropDownList.Items.Add("Hlavné jedlo");
+            TypeDropDownList.Items.Add("Polievka");
         }
 
         protected void TypeDropDownList_DataBinding(object sender, EventArgs e)

@@ -28,10 +28,10 @@ namespace Obedar
         /// </summary>
         protected void MealsListView_Init(object sender, EventArgs e)
         {
-            using (var db = new Managers.Obedar())
+            using (var obedar = new Managers.Obedar())
             {
 
-                MealsListView.DataSource = db.MealManager.GetMeals(MealManager.MealSort.IdAsc).ToList();
+                MealsListView.DataSource = obedar.MealManager.GetMeals(MealManager.MealSort.IdAsc).ToList();
             }
 
         }
@@ -47,9 +47,9 @@ namespace Obedar
             string arg = e.CommandArgument as string;
             if (Enum.TryParse(arg, out mSort))
             {
-                using (var db = new MealManager())
+                using (var mealManager = new MealManager())
                 {
-                    MealsListView.DataSource = db.GetMeals(mSort).ToList();
+                    MealsListView.DataSource = mealManager.GetMeals(mSort).ToList();
                     MealsListView.DataBind();
                 }
 
@@ -70,18 +70,18 @@ namespace Obedar
             string command = e.CommandName;
             string mealIdStr = e.CommandArgument as string;
 
-            using (var d = new Managers.Obedar())
+            using (var obedar = new Managers.Obedar())
             {
-                var m = d.MealManager.Get(Convert.ToInt32(mealIdStr));
+                var meal = obedar.MealManager.Get(Convert.ToInt32(mealIdStr));
                 if (command == "Delete")
                 {
                     // Delete and Restore return false when the meal is already in the target
                     // state, and then nothing is saved.
-                    if (d.MealManager.Delete(m))
+                    if (obedar.MealManager.Delete(meal))
                     {
-                        d.SaveChanges();
+                        obedar.SaveChanges();
                         ResultDialog.Title = "Deaktivácia";
-                        ResultDialog.Message = "Obed " + m.Name + " bol úspešne deaktivovaný.";
+                        ResultDialog.Message = "Obed " + meal.Name + " bol úspešne deaktivovaný.";
                         ResultDialog.Message2 =
                             "Obed nebude možné pridávať do nových jedálnych lístkov.Nebude možné vytvárať objednávky na tento obed.";
 
@@ -89,27 +89,27 @@ namespace Obedar
                     else
                     {
                         ResultDialog.Title = "Deaktivácia";
-                        ResultDialog.Message = "Obed " + m.Name + " je už deaktivovaný.";
+                        ResultDialog.Message = "Obed " + meal.Name + " je už deaktivovaný.";
                     }
                 }
                 else if (command == "Restore")
                 {
-                    if (d.MealManager.Restore(m))
+                    if (obedar.MealManager.Restore(meal))
                     {
-                        d.SaveChanges();
+                        obedar.SaveChanges();
                         ResultDialog.Title = "Aktivácia";
-                        ResultDialog.Message = "Obed " + m.Name + " bol úspešne aktivovaný.";
+                        ResultDialog.Message = "Obed " + meal.Name + " bol úspešne aktivovaný.";
                         ResultDialog.Message2 = "Obed je možné pridávať do nových jedálnych lístkov.";
                     }
                     else
                     {
                         ResultDialog.Title = "Aktivácia";
-                        ResultDialog.Message = "Obed " + m.Name + " je už aktívny.";
+                        ResultDialog.Message = "Obed " + meal.Name + " je už aktívny.";
                     }
                 }
                 // Reloads the list after the change so the view shows the new state, then binds
                 // the whole page, dialog included.
-                MealsListView.DataSource = d.MealManager.GetMeals().ToList();
+                MealsListView.DataSource = obedar.MealManager.GetMeals().ToList();
                 ResultDialog.Visible = true;
                 DataBind();
             }

@@ -11,10 +11,10 @@ namespace Obedar.Scheduler
     {
         static void Main(string[] args)
         {
-            using (Obedar.Managers.Obedar model =new Obedar.Managers.Obedar())
+            using (Obedar.Managers.Obedar obedar = new Obedar.Managers.Obedar())
             {
                 DateTime now = DateTime.Today;
-                var entities = model.StatisticsManager.GetSchedulerStatistics(now);
+                var entities = obedar.StatisticsManager.GetSchedulerStatistics(now);
                 var stb = new StringBuilder();
                 stb.Append("Zoznam objednaných jedál ku dňu: " +now.ToString("d.M.yyyy"));
                 stb.AppendLine();
@@ -30,7 +30,7 @@ namespace Obedar.Scheduler
             }
 
 
-            // Runs after the using block, so the model is already disposed; the process always
+            // Runs after the using block, so its managers are already disposed; the process always
             // reports exit code 0, even when no meals were found.
             Environment.Exit(0);
         }

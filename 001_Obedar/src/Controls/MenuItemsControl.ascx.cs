@@ -23,12 +23,12 @@ namespace Obedar.Controls
         {
             if ((Page is Orders) || (Page is LocalOrders))
             {
-                List<Int32> ordersId = GetSelectedIds();
+                List<Int32> mealIds = GetSelectedIds();
                 List<String> errors = null;
 
                 using (Managers.Obedar obedar = new Managers.Obedar())
                 {
-                    errors = obedar.OrderManager.CreateOrders(ordersId, Date.Date, MembershipManager.GetLoggedUserName(Page));
+                    errors = obedar.OrderManager.CreateOrders(mealIds, Date.Date, MembershipManager.GetLoggedUserName(Page));
 
                     obedar.SaveChanges();
                 }
@@ -48,12 +48,12 @@ namespace Obedar.Controls
         {
             if (Page is Menus)
             {
-                List<Int32> menuItemIds = GetSelectedIds();
+                List<Int32> mealIds = GetSelectedIds();
                 List<String> errors = null;
 
                 using (Managers.Obedar obedar = new Managers.Obedar())
                 {
-                    errors = obedar.DailyMenuManager.RemoveMenuItems(menuItemIds, Date.Date);
+                    errors = obedar.DailyMenuManager.RemoveMenuItems(mealIds, Date.Date);
 
                     obedar.SaveChanges();
                 }

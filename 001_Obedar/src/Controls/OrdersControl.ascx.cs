@@ -120,13 +120,13 @@ namespace Obedar.Controls
         {
             ObedarContext context = new ObedarContext(true, false);
 
-            Boolean Success = false;
+            Boolean success = false;
 
             using (OrderManager orderManager = new OrderManager(context))
             {
-                Success = orderManager.ProcessOrder(orderId);
+                success = orderManager.ProcessOrder(orderId);
 
-                if (Success)
+                if (success)
                 {
                     orderManager.Save();
                 }
@@ -137,7 +137,7 @@ namespace Obedar.Controls
                 }
             }
 
-            return Success;
+            return success;
         }
 
         protected void OrdersObjectDataSource_Init(object sender, EventArgs e)

@@ -101,10 +101,10 @@ namespace Obedar.Controls
             }
         }
 
-        private void Hide(Boolean what)
+        private void Hide(Boolean showOrders)
         {
-            StatisticsListView.Visible = !what;
-            OrdersListView.Visible = what;
+            StatisticsListView.Visible = !showOrders;
+            OrdersListView.Visible = showOrders;
         }
 
         protected String GetUserName(Int32 id)
@@ -117,7 +117,7 @@ namespace Obedar.Controls
             }
         }
 
-        protected void SelectedUser_Command(object sedner, CommandEventArgs e)
+        protected void SelectedUser_Command(object sender, CommandEventArgs e)
         {
             Hide(true);
             UpdateDates();

@@ -21,7 +21,7 @@ namespace Obedar.Membership
         #region Members
 
         bool _enablePasswordReset;
-        bool _enablePaswordRetrieval;
+        bool _enablePasswordRetrieval;
         int _maxInvalidPasswordAttempts;
         int _minRequiredNonAlphanumericCharacters;
         int _minRequiredPasswordLength;
@@ -57,7 +57,7 @@ namespace Obedar.Membership
 
             _applicationName = "Obedar";
             _enablePasswordReset = true;
-            _enablePaswordRetrieval = false;
+            _enablePasswordRetrieval = false;
             _maxInvalidPasswordAttempts = ObedarMembershipProvider.MaximumFailedLoginAttempts;
             _minRequiredNonAlphanumericCharacters = 0;
             _minRequiredPasswordLength = 5;
@@ -80,8 +80,8 @@ namespace Obedar.Membership
                     case "enablepasswordreset":
                         _enablePasswordReset = Boolean.Parse(config[parameter]);
                         break;
-                    case "enablepaswordretrieval":
-                        _enablePaswordRetrieval = Boolean.Parse(config[parameter]);
+                    case "enablepasswordretrieval":
+                        _enablePasswordRetrieval = Boolean.Parse(config[parameter]);
                         break;
                     case "maxinvalidpasswordattempts":
                         _maxInvalidPasswordAttempts = Int32.Parse(config[parameter]);
@@ -129,7 +129,7 @@ namespace Obedar.Membership
 
         public override bool EnablePasswordRetrieval
         {
-            get { return _enablePaswordRetrieval; }
+            get { return _enablePasswordRetrieval; }
         }
 
         public override int MaxInvalidPasswordAttempts
@@ -184,7 +184,7 @@ namespace Obedar.Membership
         public override MembershipUser CreateUser(string username, string password, string email, string name, string surname,
                             bool isApproved, object providerUserKey, out MembershipCreateStatus status)
         {
-            if (ValidateUsername(username))
+            if (UserNameExists(username))
             {
                 // Correctly set the status to indicate the username is taken
                 status = MembershipCreateStatus.DuplicateUserName;
@@ -382,7 +382,7 @@ namespace Obedar.Membership
                     User user = uMan.Get(mUser.UserName);
                     if (user != null)
                     {
-                        if (!ValidateUsername(user.UserName))
+                        if (!UserNameExists(user.UserName))
                             throw new ArgumentException("Username and / or email are not unique!");
 
                         user.Email = mUser.Email;
@@ -483,7 +483,7 @@ namespace Obedar.Membership
             return transformedPassword;
         }
 
-        private bool ValidateUsername(string userName)
+        private bool UserNameExists(string userName)
         {
             return GetUser(userName) != null;
         }

@@ -87,9 +87,9 @@ namespace Obedar.Membership
             }
         }
 
-        private void ChangeRole(User user, string p)
+        private void ChangeRole(User user, string roleName)
         {
-            user.Role = (int)Enum.Parse(typeof(UserRoles), p, true);
+            user.Role = (int)Enum.Parse(typeof(UserRoles), roleName, true);
         }
 
         public override void RemoveUsersFromRoles(string[] usernames, string[] roleNames)
@@ -126,10 +126,10 @@ namespace Obedar.Membership
             {
                 var user = context.Users.FirstOrDefault(u => u.UserName == username);
 
-                UserRoles ur = (UserRoles)Enum.Parse(typeof(UserRoles), roleName, true);
-                UserRoles? usr = user != null ? (UserRoles?)user.Role : null;
+                UserRoles role = (UserRoles)Enum.Parse(typeof(UserRoles), roleName, true);
+                UserRoles? userRole = user != null ? (UserRoles?)user.Role : null;
 
-                isInRole = (usr == ur);
+                isInRole = (userRole == role);
             }
 
             return isInRole;
