@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Obedar.Tests
 {
-    /// <summary>Jobs 1-10 on the served site (scripts/site.sh start). A test that changes data has its own
+    /// <summary>What users do on the served site (scripts/site.sh start). A test that changes data has its own
     /// employee, day or meal, so the tests pass in any order and again.</summary>
     public class SiteTests
     {
@@ -55,7 +55,7 @@ namespace Obedar.Tests
         }
 
         [Fact]
-        public void Job1_SignInRefusesAWrongPasswordAndSignsOut()
+        public void SignInRefusesAWrongPasswordAndSignsOut()
         {
             var page = SignIn("administrator", "wrong");
             Assert.Contains("Nesprávne meno alebo heslo.", page.Text);
@@ -68,7 +68,7 @@ namespace Obedar.Tests
         }
 
         [Fact]
-        public void Job2_HomeShowsTheLinksOfTheRole()
+        public void HomeShowsTheLinksOfTheRole()
         {
             Assert.Contains("Prihlásenie", new Browser().Get("Default.aspx").Text);
             string admin = SignIn("Administrator").Text, employee = SignIn("zamestnanec0").Text;
@@ -82,7 +82,7 @@ namespace Obedar.Tests
         }
 
         [Fact]
-        public void Job3_MealsSortAndDeactivateAndActivateAMeal()
+        public void MealsSortAndDeactivateAndActivateAMeal()
         {
             var page = SignIn("administrator").Get("Meals.aspx");
             Func<int, string[]> column = i => Regex.Matches(page.Html, @"<tr>\s*<td>\d+</td>.*?</tr>", RegexOptions.Singleline)
@@ -103,7 +103,7 @@ namespace Obedar.Tests
         }
 
         [Fact]
-        public void Job4_MealDetailsCreatesASoupAndRefusesAnEmptyName()
+        public void MealDetailsCreatesASoupAndRefusesAnEmptyName()
         {
             string name = "Gulášová " + Stamp();
             var page = SignIn("administrator").Get("MealDetails.aspx")
@@ -118,7 +118,7 @@ namespace Obedar.Tests
         }
 
         [Fact]
-        public void Job4_MealDetailsSavesAChangedPrice()
+        public void MealDetailsSavesAChangedPrice()
         {
             string name = "Cena " + Stamp();
             var page = SignIn("administrator").Get("MealDetails.aspx")
@@ -133,7 +133,7 @@ namespace Obedar.Tests
         }
 
         [Fact]
-        public void Job5_MenusRefuseThePastAndRemoveAndAddMeals()
+        public void MenusRefuseThePastAndRemoveAndAddMeals()
         {
             var page = SignIn("administrator").Get("Menus.aspx?date=" + Day(-1));
             Assert.Contains("Minulé a dnešné jedálne lístky nie je možné meniť!", page.Text);
@@ -158,7 +158,7 @@ namespace Obedar.Tests
         }
 
         [Fact]
-        public void Job6_OrdersOnTheWebOrderCancelAndRestore()
+        public void OrdersOnTheWebOrderCancelAndRestore()
         {
             var page = SignIn("zamestnanec1").Get("Orders.aspx");
             Assert.DoesNotContain("'" + (DateTime.Today - new DateTime(2000, 1, 1)).Days + "'", page.Html);
@@ -166,7 +166,7 @@ namespace Obedar.Tests
         }
 
         [Fact]
-        public void Job7_KioskCardSignsInOrdersAndSignsOut()
+        public void KioskCardSignsInOrdersAndSignsOut()
         {
             var page = Swipe(new Browser().Get("LocalOrders.aspx"), "3");
             Assert.Contains("Prihlásený: zamestnanec3 zamestnanec3", page.Text);
@@ -177,7 +177,7 @@ namespace Obedar.Tests
         }
 
         [Fact]
-        public void Job8_KitchenShowsTodaysOrdersOfACardAndProcessesOne()
+        public void KitchenShowsTodaysOrdersOfACardAndProcessesOne()
         {
             foreach (string card in new[] { "4", "5", "6" })
             {
@@ -200,7 +200,7 @@ namespace Obedar.Tests
         }
 
         [Fact]
-        public void Job9_HistoryShowsTheOrdersBetweenTwoDates()
+        public void HistoryShowsTheOrdersBetweenTwoDates()
         {
             var page = SignIn("zamestnanec2").Get("History.aspx").Set("DatePickerFrom", Day(1), "DatePickerTo", Day(2)).Click("Zobraziť");
             Assert.Equal(new[] { Day(1), Day(2) }.OrderBy(d => d),
@@ -209,7 +209,7 @@ namespace Obedar.Tests
         }
 
         [Fact]
-        public void Job10_StatisticsCountsPerEmployeeAndShowsTheirOrders()
+        public void StatisticsCountsPerEmployeeAndShowsTheirOrders()
         {
             var page = SignIn("administrator").Get("Statistics.aspx").Set("DatePickerFrom", Day(0), "DatePickerTo", Day(2)).Click("Zobraziť");
             const string user = "zamestnanec5 zamestnanec5";
