@@ -1,6 +1,5 @@
 using System;
 using System.Configuration;
-using System.Linq;
 using System.Text;
 using Obedar.Managers;
 using Obedar.Email;
