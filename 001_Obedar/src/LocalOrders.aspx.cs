@@ -92,7 +92,7 @@ namespace Obedar
 					User cardUser = manager.GetUserByRFIDTag(InputReader.Text);
 					// A swipe of an unknown card or of the logged-in user's own card logs that
 					// user out.
-					if (cardUser == null || (string.Compare(cardUser.UserName, userName) == 0))
+					if (cardUser == null || string.Compare(cardUser.UserName, userName) == 0)
 					{
 						LogoutUser_Click(sender, e);
 					}
